@@ -84,6 +84,10 @@ public class CameraBlur : UnityEngine.MonoBehaviour
 
     private void LateUpdate()
     {
+        if (!this.isBlurEnabled)
+        {
+            return;
+        }
         // first calculate the gaussian kernel based on the parameters
         float sum;
         this.cameraBlurMaterial.SetFloatArray("_GaussianKernel", CalculateGaussianKernel(out sum, this.kernelSize, this.blurryness, ref this.gaussKernel));

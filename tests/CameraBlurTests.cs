@@ -69,11 +69,15 @@ public class CameraBlurTests
     }
 
     [Fact]
-    public void ZeroBlurrynessBlitsSourceStraightToDestination()
+    public void ZeroBlurrynessFrameHandsNoNaNAndBlitsSourceStraightToDestination()
     {
         this.blur.blurryness = 0;
+        this.Send("LateUpdate");
         this.Send("OnRenderImage", this.source, this.destination);
 
+        Material material = this.blur.cameraBlurMaterial;
+        Assert.DoesNotContain(float.NaN, material.GetFloatArray("_GaussianKernel") ?? new float[0]);
+        Assert.False(float.IsNaN(material.GetFloat("_GaussianSum")));
         RenderCall blit = Assert.Single(Graphics.Calls);
         Assert.Same(this.source, blit.Source);
         Assert.Same(this.destination, blit.Destination);
