@@ -27,12 +27,13 @@ namespace Game.UI
 				string value = rawFragments[i];
 				FragmentType type = FragmentType.Text;
 
-				if(value.StartsWith("@#"))
+				// Split puts the captured tags at odd indices; text pieces keep a leading "#".
+				if(i % 2 == 1 && value.StartsWith("@#"))
 				{
 					type = FragmentType.LinkTag;
 					value = value.Substring(2);
 				}
-				else if(value.StartsWith("#"))
+				else if(i % 2 == 1 && value.StartsWith("#"))
 				{
 					type = FragmentType.Tag;
 					value = value.Substring(1);
