@@ -48,11 +48,6 @@ namespace UnityEngine
             this.keywords.Remove(keyword);
         }
 
-        public bool IsKeywordEnabled(string keyword)
-        {
-            return this.keywords.Contains(keyword);
-        }
-
         public void SetFloatArray(string name, float[] values)
         {
             // Copied, as the caller may reuse its array.
