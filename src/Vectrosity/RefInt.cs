@@ -1,5 +1,3 @@
-using UnityEngine;
-
 namespace Vectrosity
 {
     //sharing integer among classes to pass (object by reference) this value to functions that update it
