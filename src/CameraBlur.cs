@@ -4,7 +4,7 @@ using UnityEngine;
 /// Blurs the camera image in two separable passes, horizontal then vertical, using a Gaussian
 /// kernel rebuilt every frame.
 /// </summary>
-public class CameraBlur : UnityEngine.MonoBehaviour
+public class CameraBlur : MonoBehaviour
 {
     public bool isBlurEnabled
     {
@@ -46,7 +46,7 @@ public class CameraBlur : UnityEngine.MonoBehaviour
 
         for (int i = 0; i < kernelSize; i++)
         {
-            kernel[i] = GaussianFunction(( i - middle), blurryness);
+            kernel[i] = GaussianFunction(i - middle, blurryness);
             sum += kernel[i];
         }
         return kernel;
